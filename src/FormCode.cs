@@ -1,0 +1,29 @@
+namespace CRMCustomerJournal {
+    using System;
+    using System.Xml.XPath;
+    using System.Windows.Forms;
+    using Microsoft.Office.InfoPath;
+    using System.DirectoryServices;
+    using System.Web.Services;
+    using Microsoft.Dynamics.GenericBusinessConnector;
+    
+    
+    [Microsoft.VisualStudio.Tools.Applications.Contract.EntryPointAttribute(0)]
+    public sealed partial class FormCode : XmlFormHostItem {
+        
+        private const string FORMROOT = "my:myFields";
+        
+        private const int COUNT = 5;
+        
+        private long _iRefRecId;
+        
+        internal Microsoft.Office.InfoPath.Application Application;
+        
+        internal EventManager EventManager;
+        
+        private EventHandler _firstHandler;
+        
+        private EventHandler _secondHandler;
+
+    }
+}
