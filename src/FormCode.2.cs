@@ -11,8 +11,6 @@ namespace CRMCustomerJournal
 {
 	public partial class FormCode
     {
-        private const string FORMROOT = "my:myFields";
-
         private void ShowChangeSummary()
         {
             ArrayList arrSummaryChanges = new ArrayList();
@@ -568,10 +566,13 @@ namespace CRMCustomerJournal
 
             arrParent.Add("/my:SectionOpportunitiesActive");
             arrParent.Add("/my:SectionQuote");
+            arrParent.Add("/my:SecActiveQuotations");
             arrChild.Add("/my:SubSectionProducts");
             arrChild.Add("/my:SubSectionQuoteProduct");
+            arrChild.Add("/my:SecQuotationLines");
             arrChildRows.Add("FieldsProduct");
             arrChildRows.Add("FieldsSubSectionProduct");
+            arrChildRows.Add("FieldsQuotationLines");
 
             // expensive call, but for one time some performance hits are ok
             // go through dynamic sections

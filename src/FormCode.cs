@@ -5,7 +5,7 @@ namespace CRMCustomerJournal {
     using Microsoft.Office.InfoPath;
     using System.DirectoryServices;
     using System.Web.Services;
-    using Microsoft.Dynamics.GenericBusinessConnector;
+    using BusinessConnector;
     
     
     [Microsoft.VisualStudio.Tools.Applications.Contract.EntryPointAttribute(0)]
@@ -16,10 +16,6 @@ namespace CRMCustomerJournal {
         private const int COUNT = 5;
         
         private long _iRefRecId;
-        
-        internal Microsoft.Office.InfoPath.Application Application;
-        
-        internal EventManager EventManager;
         
         private EventHandler _firstHandler;
         

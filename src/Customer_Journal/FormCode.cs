@@ -13,8 +13,6 @@ namespace CRMCustomerJournal
     /// </summary>
     public partial class FormCode
     {
-        private const string FORMROOT = "my:myFields";
-
         private void SetSectionEmptyStarus(XPathNavigator xpnCurrentSection, int iCount)
         {
             if (iCount > 0)

@@ -10,7 +10,6 @@ namespace CRMCustomerJournal
     public sealed partial class FormCode : Microsoft.Office.InfoPath.XmlFormHostItem
     {
         #region Constants
-        private const String FORMROOT = "my:myFields";
         #endregion
 
         #region Form Events

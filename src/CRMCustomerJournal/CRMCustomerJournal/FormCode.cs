@@ -12,7 +12,6 @@ namespace CRMCustomerJournal
     {
         #region Member Declarations
 
-        private const String FORMROOT = "my:myFields";
 
         #endregion
 
