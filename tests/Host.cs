@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.XPath;
@@ -28,6 +29,12 @@ namespace CRMCustomerJournal.Tests
         public static XmlForm Open(string template = null)
         {
             return XmlForm.Open(template ?? Template, typeof(FormCode).Assembly.Location);
+        }
+
+        // A message of the form's, as its resources hold it.
+        public static string Message(string name)
+        {
+            return new ResourceManager("CRMCustomerJournal.Properties.Resources", typeof(FormCode).Assembly).GetString(name);
         }
 
         public static string Value(this XmlForm form, string xpath)
