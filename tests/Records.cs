@@ -68,6 +68,7 @@ namespace CRMCustomerJournal.Tests
                 + "<picklist entity=\"activity\" attribute=\"prioritycode\"><option value=\"1\">Normal</option></picklist>"
                 + "<systemuser><systemuserid>90000000-0000-0000-0000-000000000001</systemuserid><fullname>Megan Bowen</fullname></systemuser>"
                 + "<product><productid>" + Product + "</productid><name>Desk Lamp</name>" + Lookup("defaultuomid", "91000000-0000-0000-0000-000000000001", "Each") + "</product>"
+                + "<product><productid>f2000000-0000-0000-0000-000000000001</productid><name>Copy Paper</name>" + Lookup("defaultuomid", "92000000-0000-0000-0000-000000000001", "Box") + "</product>"
                 + Account(Alpha, "Alpha Books", "Active").Replace("</account>", Lookup("primarycontactid", "c2000000-0000-0000-0000-000000000001", "Ann Lee") + "</account>")
                 + Account("a9000000-0000-0000-0000-000000000001", "Alpha Old", "Inactive")
                 + Account(BetaFoods, "Beta Foods", "Active") + Account(BetaTools, "Beta Tools", "Active")

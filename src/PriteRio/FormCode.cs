@@ -1025,6 +1025,7 @@ namespace CRMCustomerJournal
 
         public void ActivityType_Changed(object sender, Microsoft.Office.InfoPath.XmlEventArgs e)
         {
+            SetDirtyAttribute(e);
             if (e.UndoRedo)
             {
 
@@ -1033,6 +1034,7 @@ namespace CRMCustomerJournal
 
         public void ActivityDate_Changed(object sender, Microsoft.Office.InfoPath.XmlEventArgs e)
         {
+            SetDirtyAttribute(e);
             if (e.UndoRedo)
             {
 
@@ -1041,6 +1043,7 @@ namespace CRMCustomerJournal
 
         public void ActivityTime_Changed(object sender, Microsoft.Office.InfoPath.XmlEventArgs e)
         {
+            SetDirtyAttribute(e);
             if (e.UndoRedo)
             {
 
@@ -1049,6 +1052,7 @@ namespace CRMCustomerJournal
 
         public void ActivityOwner_Changed(object sender, Microsoft.Office.InfoPath.XmlEventArgs e)
         {
+            SetDirtyAttribute(e);
             if (e.UndoRedo)
             {
 
@@ -1057,6 +1061,7 @@ namespace CRMCustomerJournal
 
         public void ActivityPriority_Changed(object sender, Microsoft.Office.InfoPath.XmlEventArgs e)
         {
+            SetDirtyAttribute(e);
             if (e.UndoRedo)
             {
 
@@ -1065,6 +1070,7 @@ namespace CRMCustomerJournal
 
         public void ActivityPurpose_Changed(object sender, Microsoft.Office.InfoPath.XmlEventArgs e)
         {
+            SetDirtyAttribute(e);
             if (e.UndoRedo)
             {
 

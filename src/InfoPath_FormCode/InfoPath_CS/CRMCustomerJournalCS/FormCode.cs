@@ -559,6 +559,7 @@ namespace CRMCustomerJournal
 
         public void Regarding_Changed(object sender, XmlEventArgs e)
         {
+            SetDirtyAttribute(e);
         }
 
         public void FieldsServiceSummaryClosed_Owner_Changed(object sender, XmlEventArgs e)
