@@ -94,7 +94,7 @@ namespace CRMCustomerJournal.Tests
             using (Dialogs dialogs = new Dialogs(Dialogs.Pick("Beta Tools")))
             {
                 form.Click("btnSearch", null);
-                Assert.Equal(1, dialogs.Seen.Count);
+                Assert.Single(dialogs.Seen);
                 Assert.StartsWith("Multiple Customers Found|Beta Foods|", dialogs.Seen[0]);
                 Assert.Contains("|Beta Tools|", dialogs.Seen[0]);
             }

@@ -90,7 +90,7 @@ namespace CRMCustomerJournal.Tests
             using (Dialogs dialogs = new Dialogs(Dialogs.Click("No")))
             {
                 form.Click("btnCommit", null);
-                Assert.Equal(1, dialogs.Seen.Count);
+                Assert.Single(dialogs.Seen);
             }
             Assert.Equal(before, File.ReadAllText("testserver.xml"));
         }
