@@ -5,7 +5,6 @@
 // and plays the user's part: clicking a button, changing a field, inserting a row, saving.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Xml;
@@ -194,11 +193,6 @@ namespace Microsoft.Office.InfoPath
             OnStartup();
             FinishInitialization();
         }
-
-        internal void Stop()
-        {
-            OnShutdown();
-        }
     }
 
     // An open form: its data, its code and the user's actions on it.
@@ -294,11 +288,6 @@ namespace Microsoft.Office.InfoPath
         public void Save(string path)
         {
             _document.Save(path);
-        }
-
-        public void Close()
-        {
-            _code.Stop();
         }
 
         // The node's path as events are registered: prefixed names, no positions.

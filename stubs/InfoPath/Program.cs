@@ -51,7 +51,6 @@ namespace Microsoft.Office.InfoPath
                     Console.Error.WriteLine(line + ": " + e);
                 }
             }
-            form.Close();
             return 0;
         }
     }
