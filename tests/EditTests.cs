@@ -110,6 +110,7 @@ namespace CRMCustomerJournal.Tests
             Assert.Equal(DateTime.Now.ToShortDateString(), form.Value(activities + "[4]/my:ActivityDate"));
             form.Change(activities + "[4]/my:ActivityType", "task");
             form.Change(activities + "[4]/my:ActivitySubject", "Send the catalogue");
+            form.Change(Product + "/my:ProductName", "Copy Paper");
             using (Dialogs dialogs = new Dialogs(Dialogs.Click("Yes"), Dialogs.Click("OK")))
             {
                 form.Click("btnCommit", null);
@@ -126,6 +127,8 @@ namespace CRMCustomerJournal.Tests
             Assert.Equal(Records.Alpha, Record("incident", caseId).Element("customerid").Value);
             Assert.Equal("Send the catalogue", form.Value(activities + "[1]/my:ActivitySubject"));
             Assert.NotEqual("new", form.Value(activities + "[1]/my:RowID"));
+            Assert.Equal("Alpha Books", form.Value(activities + "[1]/my:Regarding"));
+            Assert.Equal("Box", form.Value(Product + "/my:Unit"));
         }
 
         [Fact]

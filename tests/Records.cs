@@ -67,6 +67,8 @@ namespace CRMCustomerJournal.Tests
                 + "<picklist entity=\"incident\" attribute=\"statuscode\"><option value=\"1\">In Progress</option></picklist>"
                 + "<picklist entity=\"activity\" attribute=\"prioritycode\"><option value=\"1\">Normal</option></picklist>"
                 + "<systemuser><systemuserid>90000000-0000-0000-0000-000000000001</systemuserid><fullname>Megan Bowen</fullname></systemuser>"
+                + "<uom><uomid>91000000-0000-0000-0000-000000000001</uomid><name>Each</name></uom>"
+                + "<uom><uomid>92000000-0000-0000-0000-000000000001</uomid><name>Box</name></uom>"
                 + "<product><productid>" + Product + "</productid><name>Desk Lamp</name>" + Lookup("defaultuomid", "91000000-0000-0000-0000-000000000001", "Each") + "</product>"
                 + "<product><productid>f2000000-0000-0000-0000-000000000001</productid><name>Copy Paper</name>" + Lookup("defaultuomid", "92000000-0000-0000-0000-000000000001", "Box") + "</product>"
                 + Account(Alpha, "Alpha Books", "Active").Replace("</account>", Lookup("primarycontactid", "c2000000-0000-0000-0000-000000000001", "Ann Lee") + "</account>")

@@ -5,7 +5,8 @@
 // the id it points to and its display name in "name", a picklist its option value and its label
 // in "name". Picklist options are kept as <picklist entity="E" attribute="A"><option value="V">Label</option>.
 // The stand-in evaluates fetch queries, creates and updates records and notes, and writes every
-// change back to the file.
+// change back to the file. As CRM does, it stores a lookup, or a guid that is a record's id, as a
+// lookup named after that record (its name, or its fullname), not with the caller's name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -288,7 +289,8 @@ namespace BusinessConnector
         }
 
         // Writes the entity's attributes into the record. A picklist given by its label gets the
-        // option's value; the connector's other names of a type are kept as their CRM type.
+        // option's value; a lookup, or a guid that is a record's id, is a lookup named after that
+        // record, as CRM does; the connector's other names of a type are kept as their CRM type.
         private void Store(XElement record, GenericBusinessEntity entity)
         {
             foreach (GenericBusinessAttribute attribute in entity.collection)
@@ -296,9 +298,15 @@ namespace BusinessConnector
                 XElement element = new XElement(attribute.Attribute);
                 switch (attribute.Type)
                 {
+                    case BusinessAttributeDataType.Guid:
                     case BusinessAttributeDataType.Lookup:
-                        LookupType lookup = (LookupType)attribute.Value;
-                        element.Add(new XAttribute("type", "Lookup"), new XAttribute("name", lookup.Name ?? string.Empty), lookup.Value ?? string.Empty);
+                        LookupType lookup = attribute.Value as LookupType;
+                        string id = lookup == null ? Convert.ToString(attribute.Value) : lookup.Value ?? string.Empty;
+                        string name = NameOf(id);
+                        if (lookup == null && name == null)
+                            element.Add(new XAttribute("type", "Guid"), id);
+                        else
+                            element.Add(new XAttribute("type", "Lookup"), new XAttribute("name", name ?? lookup.Name ?? string.Empty), id);
                         break;
                     case BusinessAttributeDataType.Picklist:
                         PicklistType picklist = (PicklistType)attribute.Value;
@@ -329,6 +337,17 @@ namespace BusinessConnector
                 else
                     record.Add(element);
             }
+        }
+
+        // The own name (its name, else its fullname) of the record with this id; null when none has it.
+        private string NameOf(string id)
+        {
+            XElement record = _records.Root.Elements().FirstOrDefault(delegate(XElement candidate)
+            {
+                XElement key = candidate.Element(candidate.Name.LocalName + "id");
+                return key != null && SameId(key.Value, id);
+            });
+            return record == null ? null : (string)record.Element("name") ?? (string)record.Element("fullname");
         }
 
         private static string CrmType(BusinessAttributeDataType type)
