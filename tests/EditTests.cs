@@ -1,4 +1,4 @@
-// Jobs 5, 6 and 7: editing the customer, committing the changes, adding a case or an activity;
+// Jobs 5, 6 and 7: editing the customer, committing the changes, adding a case, an activity or a product line;
 // and the commit's branches.
 using System;
 using System.IO;
@@ -129,6 +129,25 @@ namespace CRMCustomerJournal.Tests
             Assert.NotEqual("new", form.Value(activities + "[1]/my:RowID"));
             Assert.Equal("Alpha Books", form.Value(activities + "[1]/my:Regarding"));
             Assert.Equal("Box", form.Value(Product + "/my:Unit"));
+        }
+
+        [Fact]
+        public void AnInsertedProductLineIsCreatedUnderItsOpportunity()
+        {
+            XmlForm form = CrmTests.Found("alpha");
+            form.Insert(Product + "[1]");
+            form.Change(Product + "[2]/my:ProductName", "Copy Paper");
+            form.Change(Product + "[2]/my:ProductQuantity", "4");
+            using (Dialogs dialogs = new Dialogs(Dialogs.Click("OK")))
+            {
+                form.Click("btnCommit", null);
+                Assert.Equal(new[] { Host.Message("DataCommitedToAx") + "." }, dialogs.Seen);
+            }
+            Assert.Equal("Copy Paper|4|Box", form.Value(Product + "[2]/my:ProductName") + "|" + form.Value(Product + "[2]/my:ProductQuantity") + "|" + form.Value(Product + "[2]/my:Unit"));
+
+            using (Dialogs dialogs = new Dialogs(Dialogs.Click("OK")))
+                form.Click("btnSearch", null);
+            Assert.Equal("Copy Paper|4|Box", form.Value(Product + "[2]/my:ProductName") + "|" + form.Value(Product + "[2]/my:ProductQuantity") + "|" + form.Value(Product + "[2]/my:Unit"));
         }
 
         [Fact]

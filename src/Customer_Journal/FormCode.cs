@@ -326,7 +326,7 @@ namespace CRMCustomerJournal
             string strOldValue = string.Empty;
             string strEntityName = xpnSectionData.GetAttribute("EntityName", xpnSectionData.NamespaceURI);
             BusinessConnector.GenericBusinessEntityCollection gbecEntityColl = new BusinessConnector.GenericBusinessEntityCollection();
-            string strQuotID = xpnSectionData.GetAttribute("QuotationId", xpnSectionData.NamespaceURI);
+            string strQuotID = xpnSectionData.SelectSingleNode("../my:RowID", _xmlNsManager).Value;
             bool fForQuotationsCreated = false;
             ArrayList arlOperations = new ArrayList();
             bool fLineAdded = false;
@@ -500,6 +500,9 @@ namespace CRMCustomerJournal
                         if (strRowID.Equals("new") || strRowID.Equals(""))
                         {
                             string strGUIDForNewEntity = string.Empty;
+                            BusinessConnector.LookupType lkpQuotation = new BusinessConnector.LookupType();
+                            lkpQuotation.Value = strQuotID;
+                            gbac.Add(new BusinessConnector.GenericBusinessAttribute("opportunityid", lkpQuotation));
                             strGUIDForNewEntity = _businessConnector.CreateEntity(gbe, strEntityName);
                             fLineAdded = true;
                             if (xpnAttributes.MoveToChild("RowID", xpnAttributes.NamespaceURI))
