@@ -74,8 +74,10 @@ namespace CRMCustomerJournal
                                     while (xpnChildSec.MoveNext())
                                     {
                                         if(Convert.ToBoolean(xpnChildSec.Current.GetAttribute("Dirty", xpnChildSec.Current.NamespaceURI)))
+                                        {
                                             _fUpdateToAX = true;
                                             break;
+                                        }
                                     }
                                     
                                     continue;
@@ -128,8 +130,10 @@ namespace CRMCustomerJournal
                                         while (xpnChildSec.MoveNext())
                                         {
                                             if (Convert.ToBoolean(xpnChildSec.Current.GetAttribute("Dirty", xpnChildSec.Current.NamespaceURI)))
+                                            {
                                                 _fUpdateToAX = true;
-                                            break;
+                                                break;
+                                            }
                                         }
                                         continue;
                                     }
@@ -220,7 +224,7 @@ namespace CRMCustomerJournal
             try
             {
 
-                key = Registry.LocalMachine.CreateSubKey(Properties.Resources.RegistryPath);
+                key = Registry.LocalMachine.OpenSubKey(Properties.Resources.RegistryPath);
                 servername = (string)key.GetValue("ServerName", string.Empty);
             }
             catch
@@ -242,7 +246,7 @@ namespace CRMCustomerJournal
             try
             {
 
-                key = Registry.LocalMachine.CreateSubKey(Properties.Resources.RegistryPath);
+                key = Registry.LocalMachine.OpenSubKey(Properties.Resources.RegistryPath);
                 ProductCount = (string)key.GetValue("Count", "20");
             }
             catch
@@ -490,10 +494,10 @@ namespace CRMCustomerJournal
                     {
                         arrOptions = _businessConnector.RetrievePicklistOptions(strEntityName, strAttrName);
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
-                        MessageBox.Show(strAttrName + ":" + strEntityName);
-                        break;
+                        MessageBox.Show(strAttrName + ":" + strEntityName + "\n" + e.Message);
+                        continue;
                     }
 
                     Hashtable htValPair = new Hashtable();

@@ -64,7 +64,12 @@ namespace CRMCustomerJournal.Tests
         [Fact]
         public void OneMatchFillsEverySection()
         {
-            XmlForm form = Found("lpha b");
+            XmlForm form;
+            using (Dialogs dialogs = new Dialogs())
+            {
+                form = Found("lpha b");
+                Assert.Empty(dialogs.Seen);
+            }
             Assert.Equal("Alpha Books", form.Value(Root + "/my:txtAccountName"));
             Assert.Equal("true", form.Attribute(Root, "fFormFilled"));
             Assert.Equal(Records.Alpha, form.Value(Variables + "/my:CustomerAccountID"));
@@ -80,6 +85,7 @@ namespace CRMCustomerJournal.Tests
             Assert.Equal("Reading room", form.Value(Root + "/my:SectionOpportunitiesActive/my:FieldsActiveOpportunities/my:Topic"));
             Assert.Equal("Each", form.Value(Root + "/my:SectionOpportunitiesActive/my:FieldsActiveOpportunities/my:SubSectionProducts/my:FieldsProduct/my:Unit"));
             Assert.Equal(5, form.Count(Root + "/my:SecOpportunitiesWon/my:FieldsOpportunitiesWon"));
+            Assert.Equal(new DateTime(2025, 2, 7).ToShortDateString(), form.Value(Root + "/my:SecOpportunitiesWon/my:FieldsOpportunitiesWon/my:CloseDateWin"));
             Assert.Equal(3, form.Count(Root + "/my:SecOpportunitiesLoses/my:FieldsOpportunitiesLose"));
             Assert.Equal("Late delivery", form.Value(Root + "/my:SecServiceSummary/my:FieldsServiceSummary/my:ServiceTitle"));
             Assert.Equal(3, form.Count(Root + "/my:SecServiceSummaryClosed/my:FieldsServiceSummaryClosed"));
@@ -140,6 +146,18 @@ namespace CRMCustomerJournal.Tests
             using (Dialogs dialogs = new Dialogs(Dialogs.Click("OK")))
                 form.Click("btnSearch", null);
             Assert.Equal("Beta Foods", form.Value(Root + "/my:SecGeneralProfile/my:GPFields/my:GPName"));
+        }
+
+        [Fact]
+        public void ANewSearchShowsNoQuoteOrOpportunityOfTheFormerCustomer()
+        {
+            XmlForm form = Found("alpha");
+            form.Change(Root + "/my:txtAccountName", "beta foods");
+            using (Dialogs dialogs = new Dialogs(Dialogs.Click("OK")))
+                form.Click("btnSearch", null);
+            Assert.Equal("Beta Foods", form.Value(Root + "/my:SecGeneralProfile/my:GPFields/my:GPName"));
+            Assert.Equal("", form.Value(Root + "/my:SectionQuote/my:FieldsQuote/my:QuoteNumber"));
+            Assert.Equal("", form.Value(Root + "/my:SectionOpportunitiesActive/my:FieldsActiveOpportunities/my:Topic"));
         }
 
         [Theory]

@@ -151,6 +151,43 @@ namespace CRMCustomerJournal.Tests
         }
 
         [Fact]
+        public void RowsCrmRefusesKeepTheirChangesWhileTheOthersAreSaved()
+        {
+            XmlForm form = CrmTests.Found("alpha");
+            string opportunities = Root + "/my:SectionOpportunitiesActive/my:FieldsActiveOpportunities";
+            form.Change(Profile + "/my:RowID", "a8000000-0000-0000-0000-000000000001");
+            form.Change(Profile + "/my:MainPhone", "555-1234");
+            form.Change(opportunities + "[1]/my:RowID", "e8000000-0000-0000-0000-000000000001");
+            form.Change(opportunities + "[1]/my:EstimatedRevenue", "700");
+            form.Change(opportunities + "[2]/my:EstimatedRevenue", "900");
+            using (Dialogs dialogs = new Dialogs(Dialogs.Click("Yes"), Dialogs.Click("OK"), Dialogs.Click("OK"), Dialogs.Click("OK")))
+            {
+                form.Click("btnCommit", null);
+                Assert.Equal(Host.Message("DataCommitedToAx") + Host.Message("CommitError"), dialogs.Seen.Last());
+            }
+            Assert.Equal("900", Record("opportunity", Records.SecondOpportunity).Element("estimatedvalue").Value);
+            Assert.Equal("true|", form.Attribute(Profile, "Dirty") + "|" + form.Attribute(Profile + "/my:MainPhone", "OldValue"));
+            Assert.Equal("true|", form.Attribute(opportunities + "[1]", "Dirty") + "|" + form.Attribute(opportunities + "[1]/my:EstimatedRevenue", "OldValue"));
+        }
+
+        [Fact]
+        public void ALineCrmRefusesKeepsItsChangeWhileTheNextLineIsSaved()
+        {
+            XmlForm form = CrmTests.Found("alpha");
+            string lines = Root + "/my:SectionOpportunitiesActive/my:FieldsActiveOpportunities[2]/my:SubSectionProducts/my:FieldsProduct";
+            form.Change(lines + "[1]/my:RowID", "c8000000-0000-0000-0000-000000000001");
+            form.Change(lines + "[1]/my:ProductQuantity", "5");
+            form.Change(lines + "[2]/my:ProductQuantity", "6");
+            using (Dialogs dialogs = new Dialogs(Dialogs.Click("OK"), Dialogs.Click("OK")))
+            {
+                form.Click("btnCommit", null);
+                Assert.Equal(Host.Message("DataCommitedToAx") + Host.Message("CommitError"), dialogs.Seen.Last());
+            }
+            Assert.Equal("6", Record("opportunityproduct", Records.SecondLine).Element("quantity").Value);
+            Assert.Equal("true|1", form.Attribute(lines + "[1]", "Dirty") + "|" + form.Attribute(lines + "[1]/my:ProductQuantity", "OldValue"));
+        }
+
+        [Fact]
         public void CommittingOfflineShowsItsMessage()
         {
             XmlForm form = Host.Open();

@@ -11,6 +11,8 @@ namespace CRMCustomerJournal.Tests
         public const string Quote = "c1000000-0000-0000-0000-000000000001";
         public const string Case = "d1000000-0000-0000-0000-000000000001";
         public const string Opportunity = "e1000000-0000-0000-0000-000000000001";
+        public const string SecondOpportunity = "e1000000-0000-0000-0000-000000000002";
+        public const string SecondLine = "c7000000-0000-0000-0000-000000000003";
         public const string Product = "f1000000-0000-0000-0000-000000000001";
 
         private static string Lookup(string attribute, string id, string name)
@@ -29,7 +31,7 @@ namespace CRMCustomerJournal.Tests
                 + Picklist("statecode", "0", state) + Picklist("creditonhold", "false", "No") + "</account>";
         }
 
-        // Won, lost or open opportunities of Alpha Books, created on day 1, 2, 3 ... of 2025.
+        // Won, lost or open opportunities of Alpha Books, created on day 1, 2, 3 ... of 2025; the 7th closed on a date.
         private static string Opportunities(string state, int count)
         {
             return string.Concat(Enumerable.Range(1, count).Select(delegate(int i)
@@ -37,6 +39,7 @@ namespace CRMCustomerJournal.Tests
                 return "<opportunity><opportunityid>e" + state.Length + "0000" + i.ToString("00") + "-0000-0000-0000-000000000000</opportunityid>"
                     + "<name>" + state + " " + i + "</name>" + Lookup("customerid", Alpha, "Alpha Books") + Picklist("statecode", "1", state)
                     + Picklist("statuscode", "1", state) + "<actualvalue type=\"Double\">" + (100 * i) + "</actualvalue>"
+                    + (i == 7 ? "<actualclosedate type=\"Date\">2025-02-07</actualclosedate>" : "")
                     + "<createdon type=\"DateTime\">2025-01-" + i.ToString("00") + "</createdon></opportunity>";
             }));
         }
@@ -91,6 +94,18 @@ namespace CRMCustomerJournal.Tests
                 + "<opportunityproduct><opportunityproductid>c7000000-0000-0000-0000-000000000001</opportunityproductid>"
                 + Lookup("opportunityid", Opportunity, "") + Lookup("productid", Product, "Desk Lamp") + "<quantity>2</quantity>"
                 + Lookup("uomid", "91000000-0000-0000-0000-000000000001", "Each") + "</opportunityproduct>"
+                + "<opportunity><opportunityid>" + SecondOpportunity + "</opportunityid><name>Study room</name>"
+                + Lookup("customerid", Alpha, "Alpha Books") + Picklist("statecode", "0", "Open") + "</opportunity>"
+                + "<opportunityproduct><opportunityproductid>c7000000-0000-0000-0000-000000000002</opportunityproductid>"
+                + Lookup("opportunityid", SecondOpportunity, "") + Lookup("productid", Product, "Desk Lamp") + "<quantity>1</quantity>"
+                + Lookup("uomid", "91000000-0000-0000-0000-000000000001", "Each") + "</opportunityproduct>"
+                + "<opportunityproduct><opportunityproductid>" + SecondLine + "</opportunityproductid>"
+                + Lookup("opportunityid", SecondOpportunity, "") + Lookup("productid", Product, "Desk Lamp") + "<quantity>3</quantity>"
+                + Lookup("uomid", "91000000-0000-0000-0000-000000000001", "Each") + "</opportunityproduct>"
+                + "<opportunity><opportunityid>e1000000-0000-0000-0000-000000000003</opportunityid><name>Bare room</name>"
+                + Lookup("customerid", BetaFoods, "Beta Foods") + Picklist("statecode", "0", "Open") + "</opportunity>"
+                + "<quote><quoteid>c1000000-0000-0000-0000-000000000002</quoteid><quotenumber>QUO-2</quotenumber>"
+                + Lookup("customerid", BetaFoods, "Beta Foods") + Picklist("statecode", "1", "Active") + "</quote>"
                 + Opportunities("Won", 7) + Opportunities("Lost", 3)
                 + "<incident><incidentid>" + Case + "</incidentid><title>Late delivery</title>" + Lookup("customerid", Alpha, "Alpha Books")
                 + Picklist("prioritycode", "1", "High") + Picklist("statecode", "0", "Active") + "</incident>"

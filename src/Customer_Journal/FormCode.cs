@@ -48,6 +48,7 @@ namespace CRMCustomerJournal
         {
            
             bool fForSuccess = false;
+            bool fErrorInSection = false;
             XPathNavigator xpnSectionData = _xpNavigator.SelectSingleNode(FORMROOT + strSectionName, _xmlNsManager);
             XPathNodeIterator xpiNodeItr = xpnSectionData.SelectChildren(XPathNodeType.Element);
             string strSectionDisplayName = xpnSectionData.GetAttribute("SectionName", xpnSectionData.NamespaceURI);
@@ -72,6 +73,7 @@ namespace CRMCustomerJournal
             while (xpiNodeItr.MoveNext())
             {
                 xpnAttributes = xpiNodeItr.Current;
+                arlOperations.Clear();
                 strDirty = xpnAttributes.GetAttribute("Dirty", xpnAttributes.NamespaceURI);
                 if (xpnAttributes.MoveToChild("RowID", xpnAttributes.NamespaceURI))
                 {
@@ -281,6 +283,7 @@ namespace CRMCustomerJournal
                 catch (Exception)
                 {
                     fForSuccess = false;
+                    fErrorInSection = true;
                     _fErrorInCommit = true;
                     _fOpportunityModified = false;
                     MessageBox.Show("Error in Section: " + strSectionDisplayName + "\n" + Properties.Resources.updateCommitError, "Error",
@@ -288,7 +291,7 @@ namespace CRMCustomerJournal
                 }
             }
             /* Now save Opportunity Line information */
-            if (fForSuccess)
+            if (fForSuccess && !fErrorInSection)
             {
                 XPathNavigator xpnNewSectionData = _xpNavigator.SelectSingleNode(FORMROOT + strSectionName, _xmlNsManager);
                 XPathNodeIterator xpnQuotLines = xpnNewSectionData.SelectChildren(XPathNodeType.Element);
@@ -333,6 +336,7 @@ namespace CRMCustomerJournal
             while (xpiNodeItr.MoveNext())
             {
                 xpnAttributes = xpiNodeItr.Current;
+                arlOperations.Clear();
                 strDirty = xpnAttributes.GetAttribute("Dirty", xpnAttributes.NamespaceURI);
                 if (xpnAttributes.MoveToChild("RowID", xpnAttributes.NamespaceURI))
                 {

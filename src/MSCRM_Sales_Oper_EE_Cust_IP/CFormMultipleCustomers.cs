@@ -43,6 +43,9 @@ namespace CRMCustomerJournal
         {
 
             string strCustomerID = string.Empty; //to hold the id of row having following attribute.
+            //A double click where no row is selected picks nothing.
+            if (lstViewCustomers.SelectedItems.Count == 0)
+                return;
             ListViewItem lstViewItem = lstViewCustomers.SelectedItems[0];
             //To get the Customer ID
             foreach (ListViewItem.ListViewSubItem lstViewSubItem in lstViewItem.SubItems)

@@ -90,6 +90,7 @@ namespace CRMCustomerJournal
                             #endregion
                             #region Commit Generic Sections
                             xpSection = this._xpNavigator.SelectSingleNode(FORMROOT + sectionName, this._xmlNsManager);
+                            sReplecementAttribute = String.Empty;
                             if (xpSection.MoveToAttribute("ReplecementAttribute", xpSection.NamespaceURI))
                             {
                                 sReplecementAttribute = xpSection.Value;
@@ -115,6 +116,7 @@ namespace CRMCustomerJournal
                                 gbe = null;
                                 xpNodeItr = null;
                                 xpNode = null;
+                                int iOldInfoCount = arlstOldinfo.Count;
                                 try
                                 {
                                     // for all the child's with attribute Dirty = true.
@@ -362,6 +364,7 @@ namespace CRMCustomerJournal
                                 {
                                     _fErrorInCommit = true;
                                     fCommitYesCanceled = false;
+                                    arlstOldinfo.RemoveRange(iOldInfoCount, arlstOldinfo.Count - iOldInfoCount);
                                     MessageBox.Show("Error in Section: " + strSectionName + "\n" + CRMCustomerJournal.Properties.Resources.updateCommitError, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                                 #region Finalization on each Entity final commit
@@ -415,8 +418,11 @@ namespace CRMCustomerJournal
                         }
                         #endregion
                         #region Final updates for Dirty boolean in form
-                        this.SetAllSectionsNotDirty();
-                        SetFormCommited();
+                        if (!_fErrorInCommit)
+                        {
+                            this.SetAllSectionsNotDirty();
+                            SetFormCommited();
+                        }
                         #endregion
                         _fUpdateToAX = false;
                         _fOpportunityLineModified = false;

@@ -132,7 +132,7 @@ namespace CRMCustomerJournal
 
                         if (strValue != null)
                         {
-                            if (typeAttrType == BusinessAttributeDataType.Date)
+                            if (typeAttrType == BusinessAttributeDataType.Date && strValue.Length > 0)
                             {
                                 strValue = Convert.ToDateTime(strValue).ToShortDateString();
                             }
@@ -305,7 +305,7 @@ namespace CRMCustomerJournal
                         {
                             foreach (GenericBusinessAttribute tmpAttr in tmpRow.collection)
                             {
-                                if (tmpAttr.Value.ToString().Equals(_strAccountRowID))
+                                if (tmpAttr.Value != null && tmpAttr.Value.ToString().Equals(_strAccountRowID))
                                 {
                                     objRow = tmpRow;
                                     boolEntityFound = true;
@@ -359,6 +359,7 @@ namespace CRMCustomerJournal
                     String strEntityName = xpFormNode.GetAttribute("EntityName", xpFormNode.NamespaceURI);
 
                     String strFetchXmlSub = string.Empty;
+                    _PrimaryContactId = string.Empty;
                     foreach (GenericBusinessAttribute tmpAttr in objRow.collection)
                     {
                         if (tmpAttr.Attribute.ToLower().Equals("primarycontactid"))
@@ -471,6 +472,7 @@ namespace CRMCustomerJournal
                     {
                         xpFormVariables.SetValue("true");
                         _fFormOnLine = true;
+                        xpFormVariables.MoveToParent();
                     }
                     objLogin.SetValue("Work Offline");
 

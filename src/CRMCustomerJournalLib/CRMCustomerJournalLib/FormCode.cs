@@ -205,6 +205,9 @@ namespace CRMCustomerJournal
                     }
                 }
 
+                //if no quote has lines then showing the section empty
+                if (masterSlaveCollection.Count == 0)
+                    masterSlaveCollection.Add(new MasterSlave { Master = new GenericBusinessEntityCollection() });
                 if (masterSlaveCollection.Count > 0)
                     PopulateMasterSection(masterSlaveCollection, "/my:SectionQuote", "/my:SectionQuote/my:FieldsQuote/my:SubSectionQuoteProduct");
 
@@ -305,6 +308,9 @@ namespace CRMCustomerJournal
                     }
                 }
 
+                //if no opportunity has lines then showing the section empty
+                if (masterSlaveCollection.Count == 0)
+                    masterSlaveCollection.Add(new MasterSlave { Master = new GenericBusinessEntityCollection() });
                 if (masterSlaveCollection.Count > 0)
                     PopulateMasterSection(masterSlaveCollection, "/my:SectionOpportunitiesActive", "/my:myFields/my:SectionOpportunitiesActive/my:FieldsActiveOpportunities/my:SubSectionProducts");
         }
