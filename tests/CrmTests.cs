@@ -146,16 +146,6 @@ namespace CRMCustomerJournal.Tests
             using (Dialogs dialogs = new Dialogs(Dialogs.Click("OK")))
                 form.Click("btnSearch", null);
             Assert.Equal("Beta Foods", form.Value(Root + "/my:SecGeneralProfile/my:GPFields/my:GPName"));
-        }
-
-        [Fact]
-        public void ANewSearchShowsNoQuoteOrOpportunityOfTheFormerCustomer()
-        {
-            XmlForm form = Found("alpha");
-            form.Change(Root + "/my:txtAccountName", "beta foods");
-            using (Dialogs dialogs = new Dialogs(Dialogs.Click("OK")))
-                form.Click("btnSearch", null);
-            Assert.Equal("Beta Foods", form.Value(Root + "/my:SecGeneralProfile/my:GPFields/my:GPName"));
             Assert.Equal("", form.Value(Root + "/my:SectionQuote/my:FieldsQuote/my:QuoteNumber"));
             Assert.Equal("", form.Value(Root + "/my:SectionOpportunitiesActive/my:FieldsActiveOpportunities/my:Topic"));
         }
