@@ -43,7 +43,7 @@ namespace CRMCustomerJournal
         {
 
             string strCustomerID = string.Empty; //to hold the id of row having following attribute.
-            //A double click where no row is selected picks nothing.
+            //To ignore a double click where no row is selected.
             if (lstViewCustomers.SelectedItems.Count == 0)
                 return;
             ListViewItem lstViewItem = lstViewCustomers.SelectedItems[0];
