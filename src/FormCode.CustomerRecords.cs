@@ -44,7 +44,7 @@ namespace CRMCustomerJournal
                 // adding first five records to limitActiveBusinessEntities
                 foreach (GenericBusinessEntity businessEntity in businessEntities)
                 {
-                    if (count++ >= 5)
+                    if (count++ >= COUNT)
                         break;
                     limitActiveBusinessEntities.Add(businessEntity);
                 }
@@ -89,7 +89,7 @@ namespace CRMCustomerJournal
                 // adding first five records to limitInvoicedBusinessEntities
                 foreach (GenericBusinessEntity businessEntity in busiEntitiesInvoiced)
                 {
-                    if (count++ >= 5)
+                    if (count++ >= COUNT)
                         break;
                     limitInvoicedBusinessEntities.Add(businessEntity);
                 }
@@ -523,7 +523,7 @@ namespace CRMCustomerJournal
             GenericBusinessEntityCollection businessEntities = new GenericBusinessEntityCollection();
             try
             {
-                businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, 5);
+                businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, COUNT);
             }
             catch (Exception strErrMsg)
             {

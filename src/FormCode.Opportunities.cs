@@ -644,7 +644,7 @@ namespace CRMCustomerJournal
             BusinessConnector.GenericBusinessEntityCollection gbecEntities = new BusinessConnector.GenericBusinessEntityCollection();
             try
             {
-                gbecEntities = _businessConnector.RetrieveAllEntities(strEntityName, strFetchXMLToSend, 5);
+                gbecEntities = _businessConnector.RetrieveAllEntities(strEntityName, strFetchXMLToSend, COUNT);
                 if (gbecEntities.Count > 0)
                 {
 
@@ -653,7 +653,7 @@ namespace CRMCustomerJournal
                     int iCount = 0;
                     foreach (BusinessConnector.GenericBusinessEntity gbEntity in gbecEntities)
                     {
-                        if (iCount++ == 5)
+                        if (iCount++ == COUNT)
                         {
                             break;
                         }

@@ -416,11 +416,11 @@ namespace CRMCustomerJournal
                     PopulateOrders();
                     PopulateQuotes();
                     PopulateOpportunities();
-                    PopulateRecentWins(5);
-                    PopulateRecentLosses(5);
+                    PopulateRecentWins(COUNT);
+                    PopulateRecentLosses(COUNT);
                     PopulateServiceSummary();
-                    PopulateClosedServiceSummary(5);
-                    PopulateActivities(5);
+                    PopulateClosedServiceSummary(COUNT);
+                    PopulateActivities(COUNT);
 
                     //Make the form filled
                     xpFormNode = _xpNavigator.SelectSingleNode(FORMROOT, _xmlNsManager);
