@@ -151,7 +151,6 @@ namespace CRMCustomerJournal
                 strEntityName = subSectionnavigator.GetAttribute("EntityName", subSectionnavigator.NamespaceURI);
 
                 string strQuoteID = string.Empty;
-                int count = 0;
                 ArrayList masterSlaveCollection = new ArrayList();
 
                 if (businessEntities.Count == 0)
@@ -255,8 +254,7 @@ namespace CRMCustomerJournal
                 strFetchXml = subSectionnavigator.GetAttribute("FetchXml", subSectionnavigator.NamespaceURI);
                 strEntityName = subSectionnavigator.GetAttribute("EntityName", subSectionnavigator.NamespaceURI);
 
-                string strPriceLevelID = string.Empty, strProductId = string.Empty;
-                int count = 0;
+                string strPriceLevelID = string.Empty;
                 ArrayList masterSlaveCollection = new ArrayList();
 
                 if (businessEntities.Count == 0)
@@ -347,10 +345,9 @@ namespace CRMCustomerJournal
 
             //call business conn function using _businessConnector
             GenericBusinessEntityCollection businessEntities = new GenericBusinessEntityCollection();
-            GenericBusinessEntityCollection limitInvoicedBusinessEntities = new GenericBusinessEntityCollection();
             try
             {
-                limitInvoicedBusinessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iCount);
+                businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iCount);
             }
             catch (Exception strErrMsg)
             {
@@ -364,7 +361,7 @@ namespace CRMCustomerJournal
 
             GenericBusinessEntityCollection businessEntitiesChildFiltered = new GenericBusinessEntityCollection();
             GenericBusinessEntityCollection businessEntitiesChild;
-            foreach (GenericBusinessEntity businessEntity in limitInvoicedBusinessEntities)
+            foreach (GenericBusinessEntity businessEntity in businessEntities)
             {
                 strRegardingObjId = businessEntity.collection[2].Value.ToString();
 
@@ -440,10 +437,9 @@ namespace CRMCustomerJournal
 
             //call business conn function using _businessConnector
             GenericBusinessEntityCollection businessEntities = new GenericBusinessEntityCollection();
-            GenericBusinessEntityCollection limitInvoicedBusinessEntities = new GenericBusinessEntityCollection();
             try
             {
-                limitInvoicedBusinessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iCount);
+                businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iCount);
             }
             catch (Exception strErrMsg)
             {
@@ -457,7 +453,7 @@ namespace CRMCustomerJournal
 
             GenericBusinessEntityCollection businessEntitiesChildFiltered = new GenericBusinessEntityCollection();
             GenericBusinessEntityCollection businessEntitiesChild;
-            foreach (GenericBusinessEntity businessEntity in limitInvoicedBusinessEntities)
+            foreach (GenericBusinessEntity businessEntity in businessEntities)
             {
                 strRegardingObjId = businessEntity.collection[2].Value.ToString();
 
@@ -557,7 +553,6 @@ namespace CRMCustomerJournal
 
             //call business conn function using _businessConnector
             GenericBusinessEntityCollection businessEntities = new GenericBusinessEntityCollection();
-            GenericBusinessEntityCollection limitBusinessEntities = new GenericBusinessEntityCollection();
 
             try
             {
@@ -569,7 +564,7 @@ namespace CRMCustomerJournal
                 return;
             }
 
-            if (limitBusinessEntities != null)
+            if (businessEntities != null)
                 PopulateFormSection("/my:SecActivitySummary", businessEntities);
         }
 
@@ -632,7 +627,6 @@ namespace CRMCustomerJournal
 
             //call business conn function using _businessConnector
             GenericBusinessEntityCollection businessEntities = new GenericBusinessEntityCollection();
-            GenericBusinessEntityCollection businessEntitieschild = new GenericBusinessEntityCollection();
             try
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iSummaryCount);
@@ -643,7 +637,7 @@ namespace CRMCustomerJournal
                 return;
             }
 
-            if (businessEntitieschild != null)
+            if (businessEntities != null)
                 PopulateFormSection("/my:SecServiceSummaryClosed", businessEntities);
         }
 

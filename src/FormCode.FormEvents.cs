@@ -38,9 +38,6 @@ namespace CRMCustomerJournal
                     return;
                 }
                 #endregion
-                #region Commit YES/NO conformation reply processing
-                System.Collections.Hashtable htshowChangeSummaryReturn = new System.Collections.Hashtable();
-                #endregion
                 if (FormValidationsCheck())
                 {
                     ShowChangeSummary();
@@ -49,7 +46,7 @@ namespace CRMCustomerJournal
                         #region variable Declarations
                         System.Collections.ArrayList arlstOldinfo = new System.Collections.ArrayList();
                         System.Xml.XPath.XPathNavigator xpSec = null;
-                        String sEntityName, sMAtributeName, sType, sOldValue, sValue, sOldRowId;
+                        String sEntityName, sMAtributeName, sType, sOldValue, sValue;
                         GenericBusinessEntityCollection gbec = null;
                         bool fPopulateServiceSummary = false;
                         GenericBusinessEntity gbe = null;
@@ -60,11 +57,10 @@ namespace CRMCustomerJournal
                         String sReplNode = null;
                         System.Xml.XPath.XPathNavigator xpSecCustomer = null;
                         GenericBusinessAttributeCollection gbaAttributes = null;
-                        bool fNull = false;
                         String sNewKey = String.Empty;
                         String sComboKey = String.Empty;
                         GenericBusinessAttribute gba = null;
-                        String sAttribName, sAttribContent;
+                        String sAttribName;
                         BusinessConnector.BusinessAttributeDataType businessAttributeDataType = BusinessAttributeDataType.Text;
                         System.Collections.Hashtable htreturn = null;
                         string sKey;
@@ -165,12 +161,9 @@ namespace CRMCustomerJournal
                                         gbaAttributes = new GenericBusinessAttributeCollection();
                                         // for each entity create collection of node to get data
                                         xpNodeItr = xpSec.SelectChildren(XPathNodeType.Element);
-                                        fNull = false;
                                         sNewKey = String.Empty;
                                         if (xpSec.MoveToChild("RowID", xpSec.NamespaceURI))
                                         {
-                                            if (xpSec.Value.ToLower().Equals("new") || xpSec.Value.ToLower().Equals("OldValue"))
-                                                fNull = true;
                                             sNewKey = xpSec.GetAttribute("MappingChild", xpSec.NamespaceURI);
                                             xpSec.MoveToParent();
                                         }

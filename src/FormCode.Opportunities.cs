@@ -68,7 +68,6 @@ namespace CRMCustomerJournal
             }
 
             // Saving Opportunity Related Information into CRM.
-            BusinessConnector.GenericBusinessEntityCollection gbecEntityColl = new BusinessConnector.GenericBusinessEntityCollection();
             ArrayList arlOperations = new ArrayList();
             while (xpiNodeItr.MoveNext())
             {
@@ -89,13 +88,9 @@ namespace CRMCustomerJournal
                         BusinessConnector.GenericBusinessAttributeCollection gbac = new BusinessConnector.GenericBusinessAttributeCollection();
                         XPathNodeIterator xpnItrAttributes = xpnAttributes.SelectChildren(XPathNodeType.Element);
                         XPathNavigator xpnAttribute = null;
-                        bool fForInsert = false;
                         string strMappingParent = string.Empty;
                         if (xpnAttributes.MoveToChild("RowID", xpnAttributes.NamespaceURI))
                         {
-                            if (xpnAttributes.Value.ToLower().Equals("new") || xpnAttributes.Value.ToLower().Equals("OldValue")
-                                || xpnAttributes.Value.ToLower().Equals("new"))
-                                fForInsert = true;
                             strMappingParent = xpnAttributes.GetAttribute("MappingChild", xpnAttributes.NamespaceURI);
                             xpnAttributes.MoveToParent();
                         }
@@ -316,7 +311,6 @@ namespace CRMCustomerJournal
 
         private bool CreateAndUpdateOpportunityLines(XPathNavigator xpnQuotLine)
         {
-            bool fForSuccess = true;
             XPathNavigator xpnSectionData = xpnQuotLine;
             XPathNodeIterator xpiNodeItr = xpnSectionData.SelectChildren(XPathNodeType.Element);
             string strSectionDisplayName = xpnSectionData.GetAttribute("SectionName", xpnSectionData.NamespaceURI);
@@ -328,9 +322,7 @@ namespace CRMCustomerJournal
             string strAttrValue = string.Empty;
             string strOldValue = string.Empty;
             string strEntityName = xpnSectionData.GetAttribute("EntityName", xpnSectionData.NamespaceURI);
-            BusinessConnector.GenericBusinessEntityCollection gbecEntityColl = new BusinessConnector.GenericBusinessEntityCollection();
             string strQuotID = xpnSectionData.SelectSingleNode("../my:RowID", _xmlNsManager).Value;
-            bool fForQuotationsCreated = false;
             ArrayList arlOperations = new ArrayList();
             bool fLineAdded = false;
             while (xpiNodeItr.MoveNext())
@@ -348,18 +340,12 @@ namespace CRMCustomerJournal
                 {
                     if (Convert.ToBoolean(strDirty))
                     {
-                        string strMappedInnerNAme = string.Empty;
-                        string strTableCombo = string.Empty;
                         BusinessConnector.GenericBusinessAttributeCollection gbac = new BusinessConnector.GenericBusinessAttributeCollection();
                         XPathNodeIterator xpnItrAttributes = xpnAttributes.SelectChildren(XPathNodeType.Element);
                         XPathNavigator xpnAttribute = null;
-                        bool fForInsert = false;
                         string strMappingParent = string.Empty;
                         if (xpnAttributes.MoveToChild("RowID", xpnAttributes.NamespaceURI))
                         {
-                            if (xpnAttributes.Value.ToLower().Equals("new") || xpnAttributes.Value.ToLower().Equals("OldValue")
-                                || xpnAttributes.Value.ToLower().Equals(""))
-                                fForInsert = true;
                             strMappingParent = xpnAttributes.GetAttribute("MappingChild", xpnAttributes.NamespaceURI);
                             xpnAttributes.MoveToParent();
                         }
@@ -539,7 +525,6 @@ namespace CRMCustomerJournal
                 catch (Exception)
                 {
                     _fErrorInCommit = true;
-                    fForSuccess = false;
                     _fOpportunityLineModified = false;
                     MessageBox.Show("Error in Section: " + strSectionDisplayName + "\n" + Properties.Resources.updateCommitError, "Error",
                         MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -572,7 +557,7 @@ namespace CRMCustomerJournal
                     strURLToSpawn = strURLToSpawn + "/" + strPath + "?id={" + guidLookupID.ToString() + "}";
                     try
                     {
-                        Process prs = Process.Start("iexplore", strURLToSpawn);
+                        Process.Start("iexplore", strURLToSpawn);
                     }
                     catch (Exception)
                     {
@@ -648,7 +633,7 @@ namespace CRMCustomerJournal
                 if (gbecEntities.Count > 0)
                 {
 
-                    BusinessConnector.GenericBusinessEntity gbe = (BusinessConnector.GenericBusinessEntity)gbecEntities[0];
+                    BusinessConnector.GenericBusinessEntity gbe = gbecEntities[0];
                     string strAppended = string.Empty;
                     int iCount = 0;
                     foreach (BusinessConnector.GenericBusinessEntity gbEntity in gbecEntities)

@@ -31,12 +31,9 @@ namespace CRMCustomerJournal
                 XPathNavigator xpDynamicTempRow = null;
                 XPathNodeIterator xpDynamicTempItr = null;
 
-                int iInitialRows;
-
                 //delete old values
                 if (strDynamic.ToLower().Equals("true"))
                 {
-                    iInitialRows = xpItrForm.Count;
                     while (xpItrForm.MoveNext() == true)
                     {
                         xpItrForm.Current.DeleteSelf();
@@ -177,10 +174,6 @@ namespace CRMCustomerJournal
         {
             System.Xml.XPath.XPathNavigator curNode = e.Site;
 
-            String strAttrName = curNode.GetAttribute("Name", curNode.NamespaceURI);
-            String strAttrValue = String.Empty;
-            bool boolAttrIsLookup = false;
-
             if (curNode.MoveToParent() == true)
             {
                 curNode.MoveToAttribute("Dirty", curNode.NamespaceURI);
@@ -226,10 +219,7 @@ namespace CRMCustomerJournal
 
         public void btnSearch_Clicked(object sender, Microsoft.Office.InfoPath.ClickedEventArgs e)
         {
-            bool autoSave = false;
             bool proceed = true;
-            string custAcctNum = string.Empty;
-            string Telephone = string.Empty;
             System.Xml.XPath.XPathNavigator xpFormNode = null;
 
             xpFormNode = _xpNavigator.SelectSingleNode(FORMROOT, _xmlNsManager);
@@ -358,7 +348,6 @@ namespace CRMCustomerJournal
 
                     String strEntityName = xpFormNode.GetAttribute("EntityName", xpFormNode.NamespaceURI);
 
-                    String strFetchXmlSub = string.Empty;
                     _PrimaryContactId = string.Empty;
                     foreach (GenericBusinessAttribute tmpAttr in objRow.collection)
                     {
@@ -504,7 +493,7 @@ namespace CRMCustomerJournal
                     }
                 }
             }
-            catch (Exception exp)
+            catch (Exception)
             {
                 _fFormOnLine = false;
                 objLogin.SetValue("Connect To CRM");

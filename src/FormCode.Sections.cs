@@ -37,10 +37,6 @@ namespace CRMCustomerJournal
                 xpniRows = xpnRowID.SelectChildren(XPathNodeType.Element);
 
                 XPathNavigator xpnRows = null;
-
-                string strMasterEntityName = xpnRowID.GetAttribute("EntityName", xpnRowID.NamespaceURI);
-
-                GenericBusinessEntityCollection GBEC_Row = new GenericBusinessEntityCollection();
               
                 while(xpniRows.MoveNext())
                 {
@@ -365,7 +361,6 @@ namespace CRMCustomerJournal
                     strEntityName = xpnSubList.GetAttribute("EntityName", xpnSubList.NamespaceURI);
 
                     GenericBusinessEntityCollection objEmailAddressCol = new GenericBusinessEntityCollection();
-                    GenericBusinessEntityCollection objActivities = new GenericBusinessEntityCollection();
                     try
                     {
                         if (xpnSubList.LocalName.Equals("ProductCombo") || xpnSubList.LocalName.Equals("UnitCombo"))
@@ -622,9 +617,6 @@ namespace CRMCustomerJournal
 
         private string GenerateFetchXml(string strEntityName, string strFetchXmlTemplate, ArrayList aListReplacementAttr)
         {
-            string aString;
-            string aStringAdd;
-            string aStringAdd2;
             string strGeneratedFetchXml = strFetchXmlTemplate;
             try
             {
@@ -638,10 +630,7 @@ namespace CRMCustomerJournal
                     op = "Operator" + i;
                     value = "Value" + i;
 
-                    aString = strGeneratedFetchXml.Replace(condition, strTemp.strCondition);
-                    aStringAdd = aString.Replace(op, strTemp.strOperator);
-                    aStringAdd2 = aStringAdd.Replace(value, strTemp.strCondtionValue);
-                    strGeneratedFetchXml = aStringAdd2;
+                    strGeneratedFetchXml = strGeneratedFetchXml.Replace(condition, strTemp.strCondition).Replace(op, strTemp.strOperator).Replace(value, strTemp.strCondtionValue);
                     i++;
                 }
             }
@@ -660,13 +649,11 @@ namespace CRMCustomerJournal
                 string strSubSectionName = xpnSectionRoot.GetAttribute("SubSection", xpnSectionRoot.NamespaceURI);
 
 
-                XPathNavigator xpnSectionChild = null;
                 XPathNodeIterator xpnSectionChildren = xpnSectionRoot.SelectChildren(XPathNodeType.Element);
                 int iFormRowCount = aListMasterSlave.Count;
 
                 XPathNavigator xpnRow = null;
                 XPathNodeIterator xpniRowChild = null;
-                int iExistingRowCount = xpnSectionChildren.Count;
 
                 // remove existing rows
                 while (xpnSectionChildren.MoveNext())
