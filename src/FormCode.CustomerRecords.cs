@@ -195,10 +195,10 @@ namespace CRMCustomerJournal
                     //if atleast one record found then proceeding ahead
                     if (businessEntitiesChild.Count > 0)
                     {
-                        GenericBusinessEntityCollection businessEntitiesChild1 = new GenericBusinessEntityCollection();
-                        businessEntitiesChild1.Add(rootBusinessEntity);
+                        GenericBusinessEntityCollection businessEntitiesMaster = new GenericBusinessEntityCollection();
+                        businessEntitiesMaster.Add(rootBusinessEntity);
                         MasterSlave masterSlave;
-                        masterSlave.Master = businessEntitiesChild1;
+                        masterSlave.Master = businessEntitiesMaster;
                         masterSlave.Slave = businessEntitiesChild;
                         masterSlaveCollection.Add(masterSlave);
                     }
@@ -254,7 +254,7 @@ namespace CRMCustomerJournal
                 strFetchXml = subSectionnavigator.GetAttribute("FetchXml", subSectionnavigator.NamespaceURI);
                 strEntityName = subSectionnavigator.GetAttribute("EntityName", subSectionnavigator.NamespaceURI);
 
-                string strPriceLevelID = string.Empty;
+                string strOpportunityID = string.Empty;
                 ArrayList masterSlaveCollection = new ArrayList();
 
                 if (businessEntities.Count == 0)
@@ -273,13 +273,13 @@ namespace CRMCustomerJournal
                     {
                         if (rootBusinessAttr.Attribute.ToLower().Equals("opportunityid"))
                         {
-                            strPriceLevelID = rootBusinessAttr.Value.ToString();
+                            strOpportunityID = rootBusinessAttr.Value.ToString();
                             break;
                         }
                     }
 
                     strFetchXMLAttr.strCondition = "opportunityid";
-                    strFetchXMLAttr.strCondtionValue = strPriceLevelID;
+                    strFetchXMLAttr.strCondtionValue = strOpportunityID;
                     strFetchXMLAttr.strOperator = "eq";
                     fetchXMLsettings.Clear();
                     fetchXMLsettings.Add(strFetchXMLAttr);
@@ -297,10 +297,10 @@ namespace CRMCustomerJournal
                     //if atleast one record found then proceeding ahead
                     if (businessEntitiesChild.Count > 0)
                     {
-                        GenericBusinessEntityCollection businessEntitiesChild1 = new GenericBusinessEntityCollection();
-                        businessEntitiesChild1.Add(rootBusinessEntity);
+                        GenericBusinessEntityCollection businessEntitiesMaster = new GenericBusinessEntityCollection();
+                        businessEntitiesMaster.Add(rootBusinessEntity);
                         MasterSlave masterSlave;
-                        masterSlave.Master = businessEntitiesChild1;
+                        masterSlave.Master = businessEntitiesMaster;
                         masterSlave.Slave = businessEntitiesChild;
                         masterSlaveCollection.Add(masterSlave);
                     }
@@ -357,20 +357,20 @@ namespace CRMCustomerJournal
             XPathNavigator subSectionnavigator = null;
 
             string strEntityNameChild = string.Empty;
-            string strRegardingObjId = string.Empty;
+            string strOpportunityID = string.Empty;
 
             GenericBusinessEntityCollection businessEntitiesChildFiltered = new GenericBusinessEntityCollection();
             GenericBusinessEntityCollection businessEntitiesChild;
             foreach (GenericBusinessEntity businessEntity in businessEntities)
             {
-                strRegardingObjId = businessEntity.collection[2].Value.ToString();
+                strOpportunityID = businessEntity.collection[2].Value.ToString();
 
                 subSectionnavigator = _xpNavigator.SelectSingleNode("my:myFields/my:SecOpportunitiesWon", _xmlNsManager);
                 strFetchXml = subSectionnavigator.GetAttribute("FetchXml", subSectionnavigator.NamespaceURI);
                 strEntityNameChild = subSectionnavigator.GetAttribute("EntityName", subSectionnavigator.NamespaceURI);
 
                 strFetchXMLAttr.strCondition = "opportunityid";
-                strFetchXMLAttr.strCondtionValue = strRegardingObjId;
+                strFetchXMLAttr.strCondtionValue = strOpportunityID;
                 strFetchXMLAttr.strOperator = "eq";
                 fetchXMLsettings.Clear();
                 fetchXMLsettings.Add(strFetchXMLAttr);
@@ -449,20 +449,20 @@ namespace CRMCustomerJournal
             XPathNavigator subSectionnavigator = null;
 
             string strEntityNameChild = string.Empty;
-            string strRegardingObjId = string.Empty;
+            string strOpportunityID = string.Empty;
 
             GenericBusinessEntityCollection businessEntitiesChildFiltered = new GenericBusinessEntityCollection();
             GenericBusinessEntityCollection businessEntitiesChild;
             foreach (GenericBusinessEntity businessEntity in businessEntities)
             {
-                strRegardingObjId = businessEntity.collection[2].Value.ToString();
+                strOpportunityID = businessEntity.collection[2].Value.ToString();
 
                 subSectionnavigator = _xpNavigator.SelectSingleNode("my:myFields/my:SecOpportunitiesLoses", _xmlNsManager);
                 strFetchXml = subSectionnavigator.GetAttribute("FetchXml", subSectionnavigator.NamespaceURI);
                 strEntityNameChild = subSectionnavigator.GetAttribute("EntityName", subSectionnavigator.NamespaceURI);
 
                 strFetchXMLAttr.strCondition = "opportunityid";
-                strFetchXMLAttr.strCondtionValue = strRegardingObjId;
+                strFetchXMLAttr.strCondtionValue = strOpportunityID;
                 strFetchXMLAttr.strOperator = "eq";
                 fetchXMLsettings.Clear();
                 fetchXMLsettings.Add(strFetchXMLAttr);
@@ -529,7 +529,7 @@ namespace CRMCustomerJournal
 
             if (businessEntities != null)
                 PopulateFormSection("/my:SecServiceSummary", businessEntities);
-            SetSectionEmptyStarus(xpNavigator, businessEntities.Count);
+            SetSectionEmptyStatus(xpNavigator, businessEntities.Count);
         }
 
         /// <summary>

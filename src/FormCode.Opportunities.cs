@@ -13,7 +13,7 @@ namespace CRMCustomerJournal
     /// </summary>
     public partial class FormCode
     {
-        private void SetSectionEmptyStarus(XPathNavigator xpnCurrentSection, int iCount)
+        private void SetSectionEmptyStatus(XPathNavigator xpnCurrentSection, int iCount)
         {
             if (iCount > 0)
             {
@@ -289,13 +289,13 @@ namespace CRMCustomerJournal
             if (fForSuccess && !fErrorInSection)
             {
                 XPathNavigator xpnNewSectionData = _xpNavigator.SelectSingleNode(FORMROOT + strSectionName, _xmlNsManager);
-                XPathNodeIterator xpnQuotLines = xpnNewSectionData.SelectChildren(XPathNodeType.Element);
+                XPathNodeIterator xpnOpportunities = xpnNewSectionData.SelectChildren(XPathNodeType.Element);
                 _fOpportunityLineModified = false;
                 _fOppLineAdded = false;
-                while (xpnQuotLines.MoveNext())
+                while (xpnOpportunities.MoveNext())
                 {
-                    XPathNavigator xpnQuotLine = xpnQuotLines.Current;
-                    XPathNodeIterator xpnCell = xpnQuotLine.SelectChildren(XPathNodeType.Element);
+                    XPathNavigator xpnOpportunity = xpnOpportunities.Current;
+                    XPathNodeIterator xpnCell = xpnOpportunity.SelectChildren(XPathNodeType.Element);
                     while (xpnCell.MoveNext())
                     {
                         if (xpnCell.Current.LocalName.Equals("SubSectionProducts"))
@@ -309,9 +309,9 @@ namespace CRMCustomerJournal
 
         }
 
-        private bool CreateAndUpdateOpportunityLines(XPathNavigator xpnQuotLine)
+        private bool CreateAndUpdateOpportunityLines(XPathNavigator xpnProducts)
         {
-            XPathNavigator xpnSectionData = xpnQuotLine;
+            XPathNavigator xpnSectionData = xpnProducts;
             XPathNodeIterator xpiNodeItr = xpnSectionData.SelectChildren(XPathNodeType.Element);
             string strSectionDisplayName = xpnSectionData.GetAttribute("SectionName", xpnSectionData.NamespaceURI);
             XPathNavigator xpnAttributes = null;
@@ -322,7 +322,7 @@ namespace CRMCustomerJournal
             string strAttrValue = string.Empty;
             string strOldValue = string.Empty;
             string strEntityName = xpnSectionData.GetAttribute("EntityName", xpnSectionData.NamespaceURI);
-            string strQuotID = xpnSectionData.SelectSingleNode("../my:RowID", _xmlNsManager).Value;
+            string strOpportunityID = xpnSectionData.SelectSingleNode("../my:RowID", _xmlNsManager).Value;
             ArrayList arlOperations = new ArrayList();
             bool fLineAdded = false;
             while (xpiNodeItr.MoveNext())
@@ -490,9 +490,9 @@ namespace CRMCustomerJournal
                         if (strRowID.Equals("new") || strRowID.Equals(""))
                         {
                             string strGUIDForNewEntity = string.Empty;
-                            BusinessConnector.LookupType lkpQuotation = new BusinessConnector.LookupType();
-                            lkpQuotation.Value = strQuotID;
-                            gbac.Add(new BusinessConnector.GenericBusinessAttribute("opportunityid", lkpQuotation));
+                            BusinessConnector.LookupType lkpOpportunity = new BusinessConnector.LookupType();
+                            lkpOpportunity.Value = strOpportunityID;
+                            gbac.Add(new BusinessConnector.GenericBusinessAttribute("opportunityid", lkpOpportunity));
                             strGUIDForNewEntity = _businessConnector.CreateEntity(gbe, strEntityName);
                             fLineAdded = true;
                             if (xpnAttributes.MoveToChild("RowID", xpnAttributes.NamespaceURI))
