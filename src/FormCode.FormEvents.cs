@@ -23,7 +23,7 @@ namespace CRMCustomerJournal
             String strSectionName = String.Empty;
             String sReplecementAttribute = String.Empty;
             bool fCommitYesCanceled = true;
-            bool FnChangesInForm = true;
+            bool fNoChangesInForm = true;
             String strReturnCode = String.Empty;
             #endregion
 
@@ -41,12 +41,12 @@ namespace CRMCustomerJournal
                 if (FormValidationsCheck())
                 {
                     ShowChangeSummary();
-                    if (_fUpdateToAX)
+                    if (_fUpdateToCRM)
                     {
                         #region variable Declarations
                         System.Collections.ArrayList arlstOldinfo = new System.Collections.ArrayList();
                         System.Xml.XPath.XPathNavigator xpSec = null;
-                        String sEntityName, sMAtributeName, sType, sOldValue, sValue;
+                        String sEntityName, sFieldName, sType, sOldValue, sValue;
                         GenericBusinessEntityCollection gbec = null;
                         bool fPopulateServiceSummary = false;
                         GenericBusinessEntity gbe = null;
@@ -95,7 +95,7 @@ namespace CRMCustomerJournal
                             strSectionName = xpSection.GetAttribute("SectionName", xpSection.NamespaceURI);
                             xpItrSection = xpSection.SelectChildren(XPathNodeType.Element);
                             xpSec = null;
-                            sMAtributeName = String.Empty;
+                            sFieldName = String.Empty;
                             sType = String.Empty;
                             sOldValue = String.Empty;
                             sValue = String.Empty;
@@ -119,7 +119,7 @@ namespace CRMCustomerJournal
                                     if (strDirty.ToLower().Equals("true"))
                                     {
                                         #region nodes Iteration for each entity
-                                        FnChangesInForm = false;
+                                        fNoChangesInForm = false;
                                         #region Commit replacement attributes
                                         if (sReplecementAttribute.Length > 0)
                                         {
@@ -375,13 +375,13 @@ namespace CRMCustomerJournal
 
                         if (_fOpportunityModified || _fOpportunityLineModified || _fNewNoteCreated)
                         {
-                            FnChangesInForm = false;
+                            fNoChangesInForm = false;
                             fCommitYesCanceled = true;
                         }
-                        if (FnChangesInForm)
+                        if (fNoChangesInForm)
                             MessageBox.Show(CRMCustomerJournal.Properties.Resources.NochangesInForm, "Message", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         #region Final processing after commit process, update status messages and change form for not dirty
-                        if (fCommitYesCanceled && !FnChangesInForm)
+                        if (fCommitYesCanceled && !fNoChangesInForm)
                         {
                             sCommitMessage = String.Empty;
                             if (_fErrorInCommit)
@@ -397,8 +397,8 @@ namespace CRMCustomerJournal
                             /// set all fields which are mapped to Old value of fields with the current commit fields.
                             foreach (System.Xml.XPath.XPathNavigator oldNodes in arlstOldinfo)
                             {
-                                sMAtributeName = oldNodes.LocalName;
-                                if (!sMAtributeName.Equals("MandatoryFK"))
+                                sFieldName = oldNodes.LocalName;
+                                if (!sFieldName.Equals("MandatoryFK"))
                                 {
                                     sValue = oldNodes.Value;
                                     if (oldNodes.MoveToAttribute("OldValue", oldNodes.NamespaceURI))
@@ -417,7 +417,7 @@ namespace CRMCustomerJournal
                             SetFormCommited();
                         }
                         #endregion
-                        _fUpdateToAX = false;
+                        _fUpdateToCRM = false;
                         _fOpportunityLineModified = false;
                         _fOpportunityModified = false;
                         _fNewNoteCreated = false;

@@ -35,7 +35,7 @@ namespace CRMCustomerJournal
         private string _strMeetingVenue = string.Empty;
         private string _strMeetingDate = string.Empty;
         //Checks the success of AX log on
-        private bool _fUpdateToAX = true;
+        private bool _fUpdateToCRM = true;
         private bool _fFormOnLine = true;
         private bool _fSupressEventHandlers = false;
         private bool _fErrorInCommit = false;

@@ -209,7 +209,7 @@ namespace CRMCustomerJournal
         {
             set
             {
-                _fUpdateToAX = value;
+                _fUpdateToCRM = value;
             }
         }
 
@@ -361,7 +361,7 @@ namespace CRMCustomerJournal
                         }
                     }
 
-                    GenericBusinessEntityCollection objCustRows3 = new GenericBusinessEntityCollection();
+                    GenericBusinessEntityCollection objContactRows = new GenericBusinessEntityCollection();
                     if (_PrimaryContactId.Length > 0)
                     {
                         fetchXmlAtr.strCondition = "contactid";
@@ -376,14 +376,14 @@ namespace CRMCustomerJournal
 
                         try
                         {
-                            objCustRows3 = _businessConnector.RetrieveAllEntities(strEntityName, strFetchFinal);
+                            objContactRows = _businessConnector.RetrieveAllEntities(strEntityName, strFetchFinal);
                         }
                         catch (Exception exp)
                         {
                             MessageBox.Show("Entity Name: " + strEntityName + "\n" + Properties.Resources.ErrorInLogoff + "\n" + exp.Message, Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Stop);
                             return;
                         }
-                        if (objCustRows3.Count > 0)
+                        if (objContactRows.Count > 0)
                         {
                             //Set the section Empty field to false
                             if (xpFormNode.MoveToAttribute("Empty", xpFormNode.NamespaceURI))
@@ -396,9 +396,9 @@ namespace CRMCustomerJournal
                             xpFormNode.SetValue("true");
                     }
 
-                    if (objCustRows3 != null)
+                    if (objContactRows != null)
                     {
-                        PopulateFormSection("/my:SecPrimaryContact", objCustRows3);
+                        PopulateFormSection("/my:SecPrimaryContact", objContactRows);
                     }
 
                     PopulatePreviousMeetingNotes();

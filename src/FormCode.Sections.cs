@@ -22,7 +22,7 @@ namespace CRMCustomerJournal
                 string oldValue = string.Empty;
                 string strRowID = string.Empty;
                 string strIsdirty = string.Empty;
-                XPathNavigator xpnRowID = null;
+                XPathNavigator xpnSection = null;
                 XPathNodeIterator xpniRows = null;
 
             foreach (string sec in _sectionsList)
@@ -31,10 +31,10 @@ namespace CRMCustomerJournal
                 if (sec.Equals("/my:SecCurrentMeetingNotes"))
                     continue;
 
-                xpnRowID = _xpNavigator.SelectSingleNode(FORMROOT + sec, _xmlNsManager);
-                secname = xpnRowID.GetAttribute("SectionName", xpnRowID.NamespaceURI);
+                xpnSection = _xpNavigator.SelectSingleNode(FORMROOT + sec, _xmlNsManager);
+                secname = xpnSection.GetAttribute("SectionName", xpnSection.NamespaceURI);
 
-                xpniRows = xpnRowID.SelectChildren(XPathNodeType.Element);
+                xpniRows = xpnSection.SelectChildren(XPathNodeType.Element);
 
                 XPathNavigator xpnRows = null;
               
@@ -71,7 +71,7 @@ namespace CRMCustomerJournal
                                     {
                                         if(Convert.ToBoolean(xpnChildSec.Current.GetAttribute("Dirty", xpnChildSec.Current.NamespaceURI)))
                                         {
-                                            _fUpdateToAX = true;
+                                            _fUpdateToCRM = true;
                                             break;
                                         }
                                     }
@@ -127,7 +127,7 @@ namespace CRMCustomerJournal
                                         {
                                             if (Convert.ToBoolean(xpnChildSec.Current.GetAttribute("Dirty", xpnChildSec.Current.NamespaceURI)))
                                             {
-                                                _fUpdateToAX = true;
+                                                _fUpdateToCRM = true;
                                                 break;
                                             }
                                         }
@@ -182,22 +182,22 @@ namespace CRMCustomerJournal
 
                 frmSummaryForm.ShowDialog();
             }
-            else _fUpdateToAX = true;
+            else _fUpdateToCRM = true;
         }
 
         private bool IsEmpty(XPathNavigator xpnSection)
         {
             bool fIsEmpty = false;
 
-            XPathNodeIterator xpnRowID = xpnSection.SelectChildren(XPathNodeType.Element);
-            if (xpnRowID.Count > 1)
+            XPathNodeIterator xpniRows = xpnSection.SelectChildren(XPathNodeType.Element);
+            if (xpniRows.Count > 1)
             {
                 fIsEmpty = false;
             }
             else
             {
-                xpnRowID.MoveNext();
-                XPathNavigator xpnRID = xpnRowID.Current;
+                xpniRows.MoveNext();
+                XPathNavigator xpnRID = xpniRows.Current;
                 xpnRID.MoveToChild("RowID", xpnRID.NamespaceURI);
                 if (xpnRID.Value.Equals("0") || xpnRID.Value.Equals(""))
                 {
@@ -258,8 +258,8 @@ namespace CRMCustomerJournal
 
         private void ClearCurrentNotesNodes()
         {
-            XPathNavigator xpnMeetingSubject = _xpNavigator.SelectSingleNode("my:myFields/my:SecCurrentMeetingNotes", _xmlNsManager);
-            XPathNodeIterator xpnNotes = xpnMeetingSubject.SelectChildren(XPathNodeType.Element);
+            XPathNavigator xpnCurrentNotes = _xpNavigator.SelectSingleNode("my:myFields/my:SecCurrentMeetingNotes", _xmlNsManager);
+            XPathNodeIterator xpnNotes = xpnCurrentNotes.SelectChildren(XPathNodeType.Element);
             if (xpnNotes.MoveNext())
             {
                 xpnNotes.Current.SetValue(string.Empty);
@@ -360,16 +360,16 @@ namespace CRMCustomerJournal
                     strFetchXml = xpnSubList.GetAttribute("FetchXml", xpnSubList.NamespaceURI);
                     strEntityName = xpnSubList.GetAttribute("EntityName", xpnSubList.NamespaceURI);
 
-                    GenericBusinessEntityCollection objEmailAddressCol = new GenericBusinessEntityCollection();
+                    GenericBusinessEntityCollection objListEntities = new GenericBusinessEntityCollection();
                     try
                     {
                         if (xpnSubList.LocalName.Equals("ProductCombo") || xpnSubList.LocalName.Equals("UnitCombo"))
                         {
                             int pagesize = Convert.ToInt32(GetProductCount());
-                            objEmailAddressCol = _businessConnector.RetrieveAllEntities(strEntityName, strFetchXml, pagesize);
+                            objListEntities = _businessConnector.RetrieveAllEntities(strEntityName, strFetchXml, pagesize);
                         }
                         else
-                            objEmailAddressCol = _businessConnector.RetrieveAllEntities(strEntityName, strFetchXml);
+                            objListEntities = _businessConnector.RetrieveAllEntities(strEntityName, strFetchXml);
                     }
                     catch (Exception e)
                     {
@@ -378,20 +378,20 @@ namespace CRMCustomerJournal
 
 
                     Hashtable htValPair = new Hashtable();
-                    foreach (GenericBusinessEntity objAccount in objEmailAddressCol)
+                    foreach (GenericBusinessEntity objEntity in objListEntities)
                     {
 
                         string Name = string.Empty;
                         string Display = string.Empty;
                         if (xpnValues.MoveToAttribute("Name", xpnValues.NamespaceURI))
                         {
-                            if (objAccount.collection[1].Type == BusinessAttributeDataType.Lookup)
+                            if (objEntity.collection[1].Type == BusinessAttributeDataType.Lookup)
                             {
-                                Name = ((BusinessConnector.LookupType)objAccount.collection[1].Value).Value;
-                                Display = ((BusinessConnector.LookupType)objAccount.collection[1].Value).Name;
+                                Name = ((BusinessConnector.LookupType)objEntity.collection[1].Value).Value;
+                                Display = ((BusinessConnector.LookupType)objEntity.collection[1].Value).Name;
                             }
                             else
-                                Name = objAccount.collection[1].Value.ToString();
+                                Name = objEntity.collection[1].Value.ToString();
                             xpnValues.SetValue(Name);
 
                             // sets the value to come into the text part in the control
@@ -405,12 +405,12 @@ namespace CRMCustomerJournal
                         }
                         if (xpnValues.MoveToAttribute("Value", xpnValues.NamespaceURI))
                         {
-                            xpnValues.SetValue(objAccount.collection[0].Value.ToString());
+                            xpnValues.SetValue(objEntity.collection[0].Value.ToString());
                             xpnValues.MoveToParent();
                         }
                         xpnSubList.AppendChild(xpnValues);
-                        if (htValPair[objAccount.collection[0].Value.ToString()] == null)
-                            htValPair.Add(objAccount.collection[0].Value.ToString(), Name);
+                        if (htValPair[objEntity.collection[0].Value.ToString()] == null)
+                            htValPair.Add(objEntity.collection[0].Value.ToString(), Name);
                     }
 
                     _htComboToValuesMapping.Add(xpnSubList.Name, htValPair);
@@ -800,7 +800,7 @@ namespace CRMCustomerJournal
             }
         }
 
-        private void PopulateSubSection(GenericBusinessEntityCollection objChild, string strSectionChild, string strSectionMaster, int iQuatationNumber)
+        private void PopulateSubSection(GenericBusinessEntityCollection objChild, string strSectionChild, string strSectionMaster, int iMasterRowNumber)
         {
             XPathNavigator xpnMasterSection = _xpNavigator.SelectSingleNode(FORMROOT + strSectionMaster, _xmlNsManager);
             XPathNodeIterator xpniChildSections = xpnMasterSection.SelectChildren(XPathNodeType.Element);
@@ -812,7 +812,7 @@ namespace CRMCustomerJournal
             // place the incoming node
             while (xpniChildSections.MoveNext())
             {
-                if (iCount++ == iQuatationNumber - 1)
+                if (iCount++ == iMasterRowNumber - 1)
                 {
                     break;
                 }
