@@ -1,4 +1,4 @@
-// Jobs 2, 3, 4 and 9: connecting to CRM, finding a customer, showing more history, opening a
+// Connecting to CRM, finding a customer, showing more history, opening a
 // record in CRM's web client; and the rules of the queries they rest on.
 using System;
 using System.Collections.Generic;

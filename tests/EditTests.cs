@@ -1,4 +1,4 @@
-// Jobs 5, 6 and 7: editing the customer, committing the changes, adding a case, an activity or a product line;
+// Editing the customer, committing the changes, adding a case, an activity or a product line;
 // and the commit's branches.
 using System;
 using System.IO;

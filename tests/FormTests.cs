@@ -1,4 +1,4 @@
-// Jobs 1, 8 and 10: opening the form, showing and hiding sections, adding rows to the lists.
+// Opening the form, showing and hiding sections, adding rows to the lists.
 using System;
 using System.IO;
 using System.Xml;
