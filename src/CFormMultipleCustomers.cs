@@ -89,36 +89,36 @@ namespace CRMCustomerJournal
             string strAttributeName = string.Empty;
 
             //To start the loop for each row.
-            foreach (BusinessConnector.GenericBusinessEntity BEC in objBEC)
+            foreach (BusinessConnector.GenericBusinessEntity objBE in objBEC)
             {
                 //To Create the list view item.
                 ListViewItem lvItem = new ListViewItem();
 
                 //To get number of column.
-                int intCount = BEC.collection.Count;
+                int intCount = objBE.collection.Count;
 
                 //To star the loop for number of column.
                 for (int j = 0; j < intCount; j++)
                 {
                     //Get the attribute name
-                    strAttributeName = BEC.collection[j].Attribute;
+                    strAttributeName = objBE.collection[j].Attribute;
                  
                     //Get the data type of attribute
-                    BusinessConnector.BusinessAttributeDataType attrType = BEC.collection[j].Type;
+                    BusinessConnector.BusinessAttributeDataType attrType = objBE.collection[j].Type;
 
                     //if lookup then get name
                     if (attrType == BusinessConnector.BusinessAttributeDataType.Lookup)
                     {
-                        strAttributeValue = ((BusinessConnector.LookupType)BEC.collection[j].Value).Name;
+                        strAttributeValue = ((BusinessConnector.LookupType)objBE.collection[j].Value).Name;
                     }
                     //if picklist then get name
                     else if (attrType == BusinessConnector.BusinessAttributeDataType.Picklist)
                     {
-                        strAttributeValue = ((BusinessConnector.PicklistType)BEC.collection[j].Value).Name;
+                        strAttributeValue = ((BusinessConnector.PicklistType)objBE.collection[j].Value).Name;
                     }
                     //else convert to string
                     else
-                        strAttributeValue = BEC.collection[j].Value.ToString();
+                        strAttributeValue = objBE.collection[j].Value.ToString();
 
                     //if first column then simply insert entry in list
                     if (j == 0)

@@ -49,9 +49,9 @@ namespace CRMCustomerJournal
                     limitActiveBusinessEntities.Add(businessEntity);
                 }
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -94,9 +94,9 @@ namespace CRMCustomerJournal
                     limitInvoicedBusinessEntities.Add(businessEntity);
                 }
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -139,9 +139,9 @@ namespace CRMCustomerJournal
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml); 
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -186,9 +186,9 @@ namespace CRMCustomerJournal
                     {
                         businessEntitiesChild = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml);
                     }
-                    catch (Exception strErrMsg)
+                    catch (Exception ex)
                     {
-                        System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
 
@@ -244,9 +244,9 @@ namespace CRMCustomerJournal
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml);
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -288,9 +288,9 @@ namespace CRMCustomerJournal
                     {
                         businessEntitiesChild = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml);
                     }
-                    catch (Exception strErrMsg)
+                    catch (Exception ex)
                     {
-                        System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
 
@@ -349,9 +349,9 @@ namespace CRMCustomerJournal
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iCount);
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + " \n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + " \n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
             XPathNavigator subSectionnavigator = null;
@@ -384,9 +384,9 @@ namespace CRMCustomerJournal
                 {
                     businessEntitiesChild = _businessConnector.RetrieveAllEntities(strEntityNameChild, modifiedFetchXml);
                 }
-                catch (Exception strErrMsg)
+                catch (Exception ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityNameChild + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityNameChild + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -441,9 +441,9 @@ namespace CRMCustomerJournal
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iCount);
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + " \n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + " \n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
             XPathNavigator subSectionnavigator = null;
@@ -472,9 +472,9 @@ namespace CRMCustomerJournal
                 {
                     businessEntitiesChild = _businessConnector.RetrieveAllEntities(strEntityNameChild, modifiedFetchXml);
                 }
-                catch (Exception strErrMsg)
+                catch (Exception ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityNameChild + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityNameChild + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -521,9 +521,9 @@ namespace CRMCustomerJournal
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, COUNT);
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -558,9 +558,9 @@ namespace CRMCustomerJournal
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iCount);
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -631,9 +631,9 @@ namespace CRMCustomerJournal
             {
                 businessEntities = _businessConnector.RetrieveAllEntities(strEntityName, modifiedFetchXml, iSummaryCount);
             }
-            catch (Exception strErrMsg)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + strErrMsg.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Entity Name: " + strEntityName + "\n" + CRMCustomerJournal.Properties.Resources.ErrorInLogoff + "\n" + ex.Message, CRMCustomerJournal.Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
