@@ -613,7 +613,7 @@ namespace CRMCustomerJournal
 
         #endregion
 
-        #region Enum Declaration
+        #region Struct Declarations
 
         //Allows to set up the information required for fetch xml.
         //This is a struct object
