@@ -34,7 +34,7 @@ namespace CRMCustomerJournal
         private string _ProductCount = string.Empty;
         private string _strMeetingVenue = string.Empty;
         private string _strMeetingDate = string.Empty;
-        //Checks the success of AX log on
+        //Set by the change summary: write the changes to CRM
         private bool _fUpdateToCRM = true;
         private bool _fFormOnLine = true;
         private bool _fSupressEventHandlers = false;
